@@ -96,10 +96,10 @@ namespace Cameras.Basler
                 basler.Parameters[PLCamera.AcquisitionFrameRateEnable].TrySetValue(true);
 
                 //关闭自动曝光
-                basler.Parameters[PLCamera.ExposureAuto].TrySetValue("False");
+                basler.Parameters[PLCamera.ExposureAuto].TrySetValue("Off");
                 // Auto gain and auto exposure are switched off so that the values set by the
                 // application are the ones that stay in effect.
-                basler.Parameters[PLCamera.GainAuto].TrySetValue("False");
+                basler.Parameters[PLCamera.GainAuto].TrySetValue("Off");
                 //按波长设置合并
                 if (Inf.FixedCount > 0)
                 {
@@ -163,7 +163,7 @@ namespace Cameras.Basler
         /// </summary>
         public override void CloseCamera()
         {
-            if (!IsOpen) { return; }
+            if (!IsOpen && basler == null) { return; }
             try
             {
                 if ((basler != null))
@@ -570,10 +570,7 @@ namespace Cameras.Basler
             {
                 items.Add(CastExposureAuto(item));
             }
-            // Reading the current mode checks that it is a known value, but the mode reported is
-            // always Off, which matches OpenCamera switching auto exposure off.
-            _ = CastExposureAuto(ExposureAuto);
-            return new Cameras.Parms.ExposureMode(items, EnumExposureMode.Off);
+            return new Cameras.Parms.ExposureMode(items, CastExposureAuto(ExposureAuto));
         }
 
         /// <summary>
@@ -988,10 +985,9 @@ namespace Cameras.Basler
         {
             try
             {
-                // TrySetValue does not throw when the node is missing or read-only, so these
-                // setters return true even when nothing was written.
-                basler.Parameters[new BooleanName(nodeName)].TrySetValue(value);
-                return true;
+                // TrySetValue does not throw when the node is missing or read-only: these setters
+                // return false when nothing was written.
+                return basler.Parameters[new BooleanName(nodeName)].TrySetValue(value);
             }
             catch (Exception ex)
             {
@@ -1009,8 +1005,7 @@ namespace Cameras.Basler
         {
             try
             {
-                basler.Parameters[new EnumName(nodeName)].TrySetValue(value);
-                return true;
+                return basler.Parameters[new EnumName(nodeName)].TrySetValue(value);
             }
             catch (Exception ex)
             {
@@ -1028,8 +1023,7 @@ namespace Cameras.Basler
         {
             try
             {
-                basler.Parameters[new StringName(nodeName)].TrySetValue(value);
-                return true;
+                return basler.Parameters[new StringName(nodeName)].TrySetValue(value);
             }
             catch (Exception ex)
             {
@@ -1051,8 +1045,7 @@ namespace Cameras.Basler
             value = (value > max ? max : value < min ? min : value);
             try
             {
-                basler.Parameters[new FloatName(nodeName)].TrySetValue(value);
-                return true;
+                return basler.Parameters[new FloatName(nodeName)].TrySetValue(value);
             }
             catch (Exception ex)
             {
@@ -1070,8 +1063,7 @@ namespace Cameras.Basler
         {
             try
             {
-                basler.Parameters[new FloatName(nodeName)].TrySetValue(value);
-                return true;
+                return basler.Parameters[new FloatName(nodeName)].TrySetValue(value);
             }
             catch (Exception ex)
             {
@@ -1094,8 +1086,7 @@ namespace Cameras.Basler
             value = (value > max ? max : value < min ? min : value);
             try
             {
-                basler.Parameters[new IntegerName(nodeName)].TrySetValue(value);
-                return true;
+                return basler.Parameters[new IntegerName(nodeName)].TrySetValue(value);
             }
             catch (Exception ex)
             {
@@ -1113,8 +1104,7 @@ namespace Cameras.Basler
         {
             try
             {
-                basler.Parameters[new IntegerName(nodeName)].TrySetValue(value);
-                return true;
+                return basler.Parameters[new IntegerName(nodeName)].TrySetValue(value);
             }
             catch (Exception ex)
             {

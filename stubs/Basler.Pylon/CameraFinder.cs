@@ -1,6 +1,7 @@
 // Stand-in for the camera maker's .NET SDK (Basler.Pylon), not the maker's code: an emulated camera
 // with only the members the driver calls. The attached cameras come from PYLON_STUB_DEVICES, entries
-// "vendor,serial,usbPortVersionBcd" separated by ';', read at each Enumerate.
+// "vendor,serial,usbPortVersionBcd" separated by ';', read at each Enumerate. A network camera has no
+// USB port version: its entry stops after the serial, and its info lacks that key.
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +15,8 @@ namespace Basler.Pylon
     public interface ICameraInfo
     {
         string this[string key] { get; }
+
+        bool ContainsKey(string key);
     }
 
     /// <summary>
@@ -38,12 +41,16 @@ namespace Basler.Pylon
             foreach (var entry in entries)
             {
                 var fields = entry.Split(',');
-                devices.Add(new CameraInfo
+                var device = new CameraInfo
                 {
                     [CameraInfoKey.VendorName] = fields[0].Trim(),
                     [CameraInfoKey.SerialNumber] = fields[1].Trim(),
-                    [CameraInfoKey.UsbPortVersionBcd] = fields[2].Trim(),
-                });
+                };
+                if (fields.Length > 2)
+                {
+                    device[CameraInfoKey.UsbPortVersionBcd] = fields[2].Trim();
+                }
+                devices.Add(device);
             }
             return devices;
         }

@@ -85,6 +85,7 @@ namespace Cameras.Basler.Tests
             var ex = Assert.ThrowsAny<Exception>(() => gone.OpenCamera());
             Assert.Equal(ResultErrorMessage.Invoke(EnumResultErrorCode.OpenCameraFailed), ex.Message);
             Assert.False(gone.IsOpen);
+            Assert.Null(gone.basler);
         }
 
         [Fact]
@@ -204,7 +205,7 @@ namespace Cameras.Basler.Tests
             Assert.Equal("Continuous", Node("ExposureAuto"));
             var mode = camera.GetExposureMode();
             Assert.Equal(new[] { EnumExposureMode.Off, EnumExposureMode.Once, EnumExposureMode.Continuous }, mode.Items);
-            Assert.Equal(EnumExposureMode.Off, mode.Value);
+            Assert.Equal(EnumExposureMode.Continuous, mode.Value);
             Assert.Equal(new[] { EnumParamType.Gain, EnumParamType.DigitalShift, EnumParamType.ExposureMode }, changes.Select(types => types.Single()));
         }
 

@@ -12,10 +12,11 @@ namespace Cameras.Basler.Tests
         [Fact]
         public void ListsOnlyBaslerCamerasWithSerialAndConnection()
         {
-            Environment.SetEnvironmentVariable("PYLON_STUB_DEVICES", "Basler,40000001,0x0320;Basler,40000002,0x0210;Acme,7,0x0320");
+            Environment.SetEnvironmentVariable("PYLON_STUB_DEVICES", "Basler,40000001,0x0320;Basler,40000002,0x0210;Acme,7,0x0320;Basler,40000003");
             var cameras = new BaslerEnumerate().GetCameras();
-            Assert.Equal(new[] { "40000001", "40000002" }, cameras.Select(c => c.SensorSN));
-            Assert.Equal(new[] { EnumConnectionMethod.USB3Lin, EnumConnectionMethod.USB2Win }, cameras.Select(c => c.ConnectionMethod));
+            // 40000003 is a network camera: it has no USB port version.
+            Assert.Equal(new[] { "40000001", "40000002", "40000003" }, cameras.Select(c => c.SensorSN));
+            Assert.Equal(new[] { EnumConnectionMethod.USB3Lin, EnumConnectionMethod.USB2Win, EnumConnectionMethod.USB2Win }, cameras.Select(c => c.ConnectionMethod));
             Assert.All(cameras, c => Assert.Equal(EnumSensorType.MatrixCamera, c.SensorType));
         }
 
