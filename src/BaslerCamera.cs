@@ -243,11 +243,9 @@ namespace Cameras.Basler
             // With the limiter off, ResultingFrameRate shows the fastest rate the current exposure
             // and ROI allow. With it on, the real configured rate is read.
             basler.Parameters[PLCamera.AcquisitionFrameRateEnable].TrySetValue(false);
-            GetParamFloat("ResultingFrameRate", out float ResultingFrameRate, out float MinAcquisitionFrameRate, out float maxAcquisitionFrameRate);
+            GetParamFloat("ResultingFrameRate", out float ResultingFrameRate, out float MaxAcquisitionFrameRate, out float MinAcquisitionFrameRate);
             basler.Parameters[PLCamera.AcquisitionFrameRateEnable].TrySetValue(true);
-            // The out parameters are passed here in max, min order, the reverse of the first call.
-            // The variable names therefore do not match what they hold after this line.
-            GetParamFloat("AcquisitionFrameRate", out float AcquisitionFrameRate, out maxAcquisitionFrameRate, out MinAcquisitionFrameRate);
+            GetParamFloat("AcquisitionFrameRate", out float AcquisitionFrameRate, out MaxAcquisitionFrameRate, out MinAcquisitionFrameRate);
 
             // The reported current rate is capped at what the sensor can reach, and the minimum is
             // kept at or above 0.01.
@@ -261,8 +259,8 @@ namespace Cameras.Basler
         /// </summary>
         public override Cameras.Parms.ExposureTime GetExposureTime()
         {
-            GetParamFloat("ExposureTime", out float ExposureTime, out float ExposureTimeMin, out float ExposureTimeMax);
-            return new Cameras.Parms.ExposureTime(ExposureTimeMin, ExposureTimeMax, ExposureTime);
+            GetParamFloat("ExposureTime", out float ExposureTime, out float ExposureTimeMax, out float ExposureTimeMin);
+            return new Cameras.Parms.ExposureTime(ExposureTimeMax, ExposureTimeMin, ExposureTime);
         }
 
         /// <summary>
@@ -555,8 +553,8 @@ namespace Cameras.Basler
         /// </summary>
         public override Cameras.Parms.Gain GetGain()
         {
-            GetParamFloat("Gain", out var Gain, out float GainMin, out float GainMax);
-            return new Cameras.Parms.Gain(GainMin, GainMax, Gain);
+            GetParamFloat("Gain", out var Gain, out float GainMax, out float GainMin);
+            return new Cameras.Parms.Gain(GainMax, GainMin, Gain);
         }
 
         /// <summary>
@@ -772,8 +770,8 @@ namespace Cameras.Basler
         /// <returns></returns>
         public override Cameras.Parms.DigitalShift GetDigitalShift()
         {
-            GetParamFloat("DigitalShift", out var DigitalShift, out var Min, out var Max);
-            return new Cameras.Parms.DigitalShift(Min, Max, DigitalShift);
+            GetParamFloat("DigitalShift", out var DigitalShift, out var Max, out var Min);
+            return new Cameras.Parms.DigitalShift(Max, Min, DigitalShift);
         }
 
         /// <summary>
