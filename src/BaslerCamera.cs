@@ -317,32 +317,32 @@ namespace Cameras.Basler
             GetParamEnum("PixelFormat", out string PixelFormat);
 
 
-            EnumPixelFormat Binning;
+            EnumPixelFormat Format;
             // Formats that are not listed are reported as 12-bit. Only 8-bit and 12-bit can be
             // chosen.
             switch (PixelFormat)
             {
                 case "Mono8":
-                    Binning = EnumPixelFormat.Format_8;
+                    Format = EnumPixelFormat.Format_8;
                     break;
                 case "Mono10":
-                    Binning = EnumPixelFormat.Format_10;
+                    Format = EnumPixelFormat.Format_10;
                     break;
                 case "Mono12":
-                    Binning = EnumPixelFormat.Format_12;
+                    Format = EnumPixelFormat.Format_12;
                     break;
                 case "Mono16":
-                    Binning = EnumPixelFormat.Format_16;
+                    Format = EnumPixelFormat.Format_16;
                     break;
                 default:
-                    Binning = EnumPixelFormat.Format_12;
+                    Format = EnumPixelFormat.Format_12;
                     break;
             }
             var items = new List<EnumPixelFormat>()
             {
                EnumPixelFormat.Format_8,EnumPixelFormat.Format_12
             };
-            return new Cameras.Parms.PixelFormat(items, Binning);
+            return new Cameras.Parms.PixelFormat(items, Format);
         }
 
         /// <summary>
@@ -392,7 +392,7 @@ namespace Cameras.Basler
             }
             GetParamInteger("BinningVertical", out int BinningVertical, out var _, out var _, out _);
             GetParamInteger("HeightMax", out int BandNumber, out var _, out _, out var _);
-            GetParamInteger("Height", out int Nnumber, out var _, out int min, out int inc);
+            GetParamInteger("Height", out int Height, out var _, out int min, out int inc);
 
             if ((Inf?.GetBandNumber(1) > 0))
             {
@@ -401,7 +401,7 @@ namespace Cameras.Basler
                 BandNumber = Inf.GetBandNumber(BinningVertical);
             }
 
-            return new Cameras.Parms.Bands((uint)inc, (uint)BandNumber, (uint)min, (uint)Nnumber);
+            return new Cameras.Parms.Bands((uint)inc, (uint)BandNumber, (uint)min, (uint)Height);
         }
 
         /// <summary>
@@ -514,35 +514,35 @@ namespace Cameras.Basler
                     // The upper limits are derived from the zone's own size maximum plus its
                     // current offset, and the offset limit is the size limit minus the minimum
                     // size.
-                    var ROIZoneSize2 = SMax + ROIZoneOffset;
-                    var ROIZoneOffset2 = ROIZoneSize2 - S;
+                    var ROIZoneSizeMax = SMax + ROIZoneOffset;
+                    var ROIZoneOffsetMax = ROIZoneSizeMax - S;
                     //设置波段
                     if ((Inf?.GetBandNumber(1) > 0))
                     {
-                        ROIZoneSize2 = Inf.GetBandNumber(BVal);
-                        ROIZoneOffset2 = ROIZoneSize2 - S;
+                        ROIZoneSizeMax = Inf.GetBandNumber(BVal);
+                        ROIZoneOffsetMax = ROIZoneSizeMax - S;
                         // The offset is moved so it counts from the band window start instead of
                         // the sensor row, and it never goes below 0. For example, an offset of 50
                         // with a band start of 20 gives 30.
                         ROIZoneOffset = Math.Min(ROIZoneOffset, Math.Max(ROIZoneOffset - Inf.GetBandStart(BVal), 0));
-                        ROIZoneSize = Math.Min(ROIZoneSize, ROIZoneSize2);
+                        ROIZoneSize = Math.Min(ROIZoneSize, ROIZoneSizeMax);
                         // A zone that covers the whole band window is reported as closed.
-                        IsOpen = ROIZoneSize != ROIZoneSize2;
+                        IsOpen = ROIZoneSize != ROIZoneSizeMax;
                     }
-                    BandZones.Add(new Cameras.Parms.BandZone(i, IsOpen, new Cameras.Parms.Integer(ROIZoneOffset2, O, OInc, ROIZoneOffset), new Cameras.Parms.Integer(ROIZoneSize2, S, SInc, ROIZoneSize)));
+                    BandZones.Add(new Cameras.Parms.BandZone(i, IsOpen, new Cameras.Parms.Integer(ROIZoneOffsetMax, O, OInc, ROIZoneOffset), new Cameras.Parms.Integer(ROIZoneSizeMax, S, SInc, ROIZoneSize)));
                 }
                 else
                 {
-                    var ROIZoneSize2 = SMax + ROIZoneOffset;
-                    var ROIZoneOffset2 = ROIZoneSize2 - S;
+                    var ROIZoneSizeMax = SMax + ROIZoneOffset;
+                    var ROIZoneOffsetMax = ROIZoneSizeMax - S;
                     //设置波段
                     if ((Inf?.GetBandNumber(1) > 0))
                     {
-                        ROIZoneSize2 = Inf.GetBandNumber(BVal);
-                        ROIZoneOffset2 = ROIZoneSize2 - S;
+                        ROIZoneSizeMax = Inf.GetBandNumber(BVal);
+                        ROIZoneOffsetMax = ROIZoneSizeMax - S;
                     }
                     // A closed zone is reported with offset 0 and a size equal to its limit.
-                    BandZones.Add(new Cameras.Parms.BandZone(i, IsOpen, new Cameras.Parms.Integer(ROIZoneOffset2, O, OInc, 0), new Cameras.Parms.Integer(ROIZoneSize2, S, SInc, ROIZoneSize2)));
+                    BandZones.Add(new Cameras.Parms.BandZone(i, IsOpen, new Cameras.Parms.Integer(ROIZoneOffsetMax, O, OInc, 0), new Cameras.Parms.Integer(ROIZoneSizeMax, S, SInc, ROIZoneSizeMax)));
                 }
             }
             return new Cameras.Parms.BandROI(BandZones);
