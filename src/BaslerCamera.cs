@@ -18,7 +18,7 @@ namespace Cameras.Basler
         {
             // Rounds the configured band start down to an even row at the current binning, so odd
             // values are never handed to the sensor. For example, a start of 37 becomes 36.
-            if ((inf?.GetBandStart(1) > 0))
+            if (inf?.GetBandStart(1) > 0)
             {
                 int step = 2;
                 inf.BandStart = inf.GetBandStart((int)inf.Binning) - inf.GetBandStart((int)inf.Binning) % step;
@@ -26,7 +26,7 @@ namespace Cameras.Basler
 
             // Rounds the band count down to an even number in the same way, so 101 bands become
             // 100. A count that is already even is left unchanged.
-            if ((Inf?.GetBandNumber(1) > 0))
+            if (Inf?.GetBandNumber(1) > 0)
             {
                 int step = 2;
                 Inf.BandNumber = Inf.GetBandNumber((int)Inf.Binning) - Inf.GetBandNumber((int)Inf.Binning) % step;
@@ -79,7 +79,7 @@ namespace Cameras.Basler
             {
                 // A leftover handle from an earlier failed open is released before a new one is
                 // created, so two handles never hold the same device.
-                if ((basler != null))
+                if (basler != null)
                 {
                     CloseCamera();
                 }
@@ -115,13 +115,13 @@ namespace Cameras.Basler
                 long H = HeightMax.GetValue();
 
                 //设置波段
-                if ((Inf?.GetBandNumber(1) > 0))
+                if (Inf?.GetBandNumber(1) > 0)
                 {
                     // The start and count depend on the binning. After binning, rows are fewer, so
                     // the configured window is looked up for the active binning value.
                     int BVal = (int)GetBandBinning().Value;
                     OffsetY += Inf.GetBandStart(BVal);
-                    H = (long)Inf.GetBandNumber(BVal);
+                    H = Inf.GetBandNumber(BVal);
                 }
 
                 //关闭ROI
@@ -166,7 +166,7 @@ namespace Cameras.Basler
             if (!IsOpen && basler == null) { return; }
             try
             {
-                if ((basler != null))
+                if (basler != null)
                 {
                     // Close releases the device. Clearing the field makes the next OpenCamera
                     // build a fresh handle.
@@ -250,7 +250,7 @@ namespace Cameras.Basler
             // The reported current rate is capped at what the sensor can reach, and the minimum is
             // kept at or above 0.01.
             AcquisitionFrameRate = Math.Min(AcquisitionFrameRate, ResultingFrameRate);
-            MinAcquisitionFrameRate = Math.Max((float)0.01, MinAcquisitionFrameRate);
+            MinAcquisitionFrameRate = Math.Max(0.01f, MinAcquisitionFrameRate);
             return new Cameras.Parms.AcquisitionFrameRate( ResultingFrameRate, MinAcquisitionFrameRate, AcquisitionFrameRate);
         }
 
@@ -394,7 +394,7 @@ namespace Cameras.Basler
             GetParamInteger("HeightMax", out int BandNumber, out var _, out _, out var _);
             GetParamInteger("Height", out int Height, out var _, out int min, out int inc);
 
-            if ((Inf?.GetBandNumber(1) > 0))
+            if (Inf?.GetBandNumber(1) > 0)
             {
                 // When a band window is configured, the band count at the current vertical binning
                 // becomes the upper limit instead of HeightMax.
@@ -508,7 +508,7 @@ namespace Cameras.Basler
                 GetParamInteger("ROIZoneSize", out int ROIZoneSize, out int SMax, out int S, out int SInc);
                 GetParamInteger("ROIZoneOffset", out int ROIZoneOffset, out _, out var O, out int OInc);
 
-                bool IsOpen = ROIZoneMode == "On" ? true : false;
+                bool IsOpen = ROIZoneMode == "On";
                 if (IsOpen)
                 {
                     // The upper limits are derived from the zone's own size maximum plus its
@@ -517,7 +517,7 @@ namespace Cameras.Basler
                     var ROIZoneSizeMax = SMax + ROIZoneOffset;
                     var ROIZoneOffsetMax = ROIZoneSizeMax - S;
                     //设置波段
-                    if ((Inf?.GetBandNumber(1) > 0))
+                    if (Inf?.GetBandNumber(1) > 0)
                     {
                         ROIZoneSizeMax = Inf.GetBandNumber(BVal);
                         ROIZoneOffsetMax = ROIZoneSizeMax - S;
@@ -536,7 +536,7 @@ namespace Cameras.Basler
                     var ROIZoneSizeMax = SMax + ROIZoneOffset;
                     var ROIZoneOffsetMax = ROIZoneSizeMax - S;
                     //设置波段
-                    if ((Inf?.GetBandNumber(1) > 0))
+                    if (Inf?.GetBandNumber(1) > 0)
                     {
                         ROIZoneSizeMax = Inf.GetBandNumber(BVal);
                         ROIZoneOffsetMax = ROIZoneSizeMax - S;
@@ -634,13 +634,13 @@ namespace Cameras.Basler
                 case EnumTriggerMode.Off:
                     break;
                 case EnumTriggerMode.Software:
-                    value = $"Software";
+                    value = "Software";
                     break;
                 case EnumTriggerMode.Line1:
-                    value = $"Line1";
+                    value = "Line1";
                     break;
                 case EnumTriggerMode.Line2:
-                    value = $"Line3";
+                    value = "Line3";
                     break;
                 default:
                     return false;
@@ -728,7 +728,7 @@ namespace Cameras.Basler
         /// </summary>
         public override bool SetSampleDirection(EnumDirection direction)
         {
-            var value = direction == EnumDirection.Reverse ? true : false;
+            var value = direction == EnumDirection.Reverse;
             var bl = SetParamBoolean("ReverseX", value);
             if (bl && SyncParamChanged)
             {
@@ -743,7 +743,7 @@ namespace Cameras.Basler
         /// </summary>
         public override bool SetBandDirection(EnumDirection direction)
         {
-            var value = direction == EnumDirection.Reverse ? true : false;
+            var value = direction == EnumDirection.Reverse;
             var bl = SetParamBoolean("ReverseY", value);
             if (bl && SyncParamChanged)
             {
@@ -827,12 +827,12 @@ namespace Cameras.Basler
                             Bands = (uint)e.GrabResult.Height,
                             Milliseconds = e.GrabResult.Timestamp,
                             PixelFormat = PixelFormat.Value,
-                            Values = ((byte[])(Array)e.GrabResult.PixelData).ToArray()
+                            Values = ((byte[])e.GrabResult.PixelData).ToArray()
 
                         };
                         // With a fixed band list, the bands that are not selected are removed from
                         // the frame before it is delivered.
-                        if ((FixedWaveIndexs?.Length > 0))
+                        if (FixedWaveIndexs?.Length > 0)
                         {
                             Cameras.Tools.GrabDataHandler.SKIPBank(grabData, FixedWaveIndexs);
                         }

@@ -30,7 +30,7 @@ namespace Cameras.Basler
                             Camera = item,
                             SensorSN = item[CameraInfoKey.SerialNumber],
                             SensorType = EnumSensorType.MatrixCamera,
-                            ConnectionMethod = item.ContainsKey(CameraInfoKey.UsbPortVersionBcd) && (Convert.ToInt32(item[CameraInfoKey.UsbPortVersionBcd], 16)) == 0x0320 ? EnumConnectionMethod.USB3Lin : EnumConnectionMethod.USB2Win
+                            ConnectionMethod = item.ContainsKey(CameraInfoKey.UsbPortVersionBcd) && Convert.ToInt32(item[CameraInfoKey.UsbPortVersionBcd], 16) == 0x0320 ? EnumConnectionMethod.USB3Lin : EnumConnectionMethod.USB2Win
                         });
                     }
 
